@@ -20,5 +20,6 @@ public enum EPatternType
 {
     Invoke,
     ExpandCollapse,
-    Selection
+    Selection,
+    None
 }

@@ -254,6 +254,20 @@ public static partial class AutomationElementExtensions
 	/// </summary>
 	public const string NoNameReplacement = "-";
 
+	/// <summary>
+	/// Clicks the element; a failed click is ignored.
+	/// </summary>
+	public static void SafeClick(this AutomationElement aElement)
+	{
+		try
+		{
+			aElement.Click();
+		}
+		catch
+		{
+		}
+	}
+
 	public static bool IsVisible(this AutomationElement aEl)
 	{
 		try

@@ -24,7 +24,10 @@ public class MsOffice365Invoker(ILogObject aLogger) : WindowLocatorHelper, IInvo
 		// A TruePath in the additional info replaces the given path entirely.
 		var path = aAdditionalInfo?.TruePath ?? aPath;
 
-		return executeByPath(aApplicationName, window, path);
+		// The AutomationId kept by the enumerator is tried when the path leads nowhere.
+		return executeByPath(aApplicationName, window, path)
+		       || (aAdditionalInfo?.AutomationId is { } automationId
+		           && executeByAutomationId(aApplicationName, window, automationId));
 	}
 
 	private bool executeByPath(string aApplicationName, Window aMainWindow, string[] aPath)

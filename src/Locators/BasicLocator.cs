@@ -55,6 +55,19 @@ public partial class BasicLocator: IWindowLocator
             .ToArray();
     }
     
+    public string? GetExecutablePath(Process aProcess)
+    {
+        try
+        {
+            return aProcess.MainModule?.FileName;
+        }
+        catch (Exception)
+        {
+            // Processes of another user or bitness cannot be read
+            return null;
+        }
+    }
+
     public Process[]? GetRunningProcesses(string aApplicationName)
     {
         var result = new List<Process>();

@@ -34,7 +34,7 @@ public class Outlook365Locator: BasicLocator
                 var title = WinApi.GetWindowTitle(process.MainWindowHandle);
                 // The title check is case-sensitive.
                 if (title == null || !title.Contains("Outlook")) continue;
-                aMainWindow =  null;
+                aMainWindow = aAutomation.FromHandle(process.MainWindowHandle).AsWindow();
                 return true;    
             }
             catch
