@@ -5,25 +5,20 @@ using Xunit;
 namespace MenuDigger.Tests;
 
 /// <summary>
-/// UI Automation cannot start off Windows, so on Linux these runs end when the automation is
-/// created; on Windows they end with "window not found". What they log before shows how the
-/// facades joined the factories.
+/// UI Automation cannot be created here (plain net10.0 off Windows), so these runs end there,
+/// after the facades logged which factory parts they joined.
 /// </summary>
 public class FacadeTests
 {
     private const string NotRunning = "no-such-app-4d1c";
 
     [Fact]
-    public void DumpAllMenusPicksTheLocatorAndFailsForAnAppThatIsNotRunning()
+    public void DumpAllMenusPicksTheLocatorByAppName()
     {
         var log = new ListLog();
         var error = Record.Exception(() => MenuEnumerator.DumpAllMenus(NotRunning, log));
 
         Assert.NotNull(error);
-        if (OperatingSystem.IsWindows())
-        {
-            Assert.Equal($"Application {NotRunning} window not found.", Assert.IsType<InvalidOperationException>(error).Message);
-        }
         Assert.Equal($"Info: Using Basic Locator window locator(s) for application '{NotRunning}'.", log.Lines[0]);
 
         Record.Exception(() => MenuEnumerator.DumpAllMenus("Outlook", log));
