@@ -1,3 +1,4 @@
+using MenuDigger.Enums;
 using MenuDigger.Model;
 
 namespace MenuDigger.Interfaces;
@@ -8,5 +9,5 @@ public interface IInvoker
     /// <summary>
     /// Path is the sequence of menu captions from top level down to the target item.
     /// </summary>
-    bool ExecuteElement(string aApplicationName, string[] aPath, AdditionalInfo aAdditionalInfo);
+    bool ExecuteElement(string aApplicationName, string[] aPath, AdditionalInfo aAdditionalInfo, EPatternType aPatternForLast);
 }

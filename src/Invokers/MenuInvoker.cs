@@ -24,7 +24,7 @@ namespace MenuDigger.Invokers
             
             // Any stops at the first invoker that returns true, so later invokers run only if
             // earlier ones report failure. The overall result is not returned.
-            invokers.Any(aInvoker => aInvoker.ExecuteElement(aApplicationName, aNamesPath, additionalInfo));
+            invokers.Any(aInvoker => aInvoker.ExecuteElement(aApplicationName, aNamesPath, additionalInfo, aPatternForLast));
         }
     }
 }

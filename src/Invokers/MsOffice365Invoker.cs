@@ -17,7 +17,7 @@ public class MsOffice365Invoker(ILogObject aLogger) : WindowLocatorHelper, IInvo
 
 	public string Name => "MS Office 365 Invoker";
 
-	public bool ExecuteElement(string aApplicationName, string[] aPath, AdditionalInfo aAdditionalInfo)
+	public bool ExecuteElement(string aApplicationName, string[] aPath, AdditionalInfo aAdditionalInfo, EPatternType aPatternForLast)
 	{
 		Window window = GetWindow(aApplicationName, mLogger);
 
@@ -25,12 +25,12 @@ public class MsOffice365Invoker(ILogObject aLogger) : WindowLocatorHelper, IInvo
 		var path = aAdditionalInfo?.TruePath ?? aPath;
 
 		// The AutomationId kept by the enumerator is tried when the path leads nowhere.
-		return executeByPath(aApplicationName, window, path)
+		return executeByPath(aApplicationName, window, path, aPatternForLast)
 		       || (aAdditionalInfo?.AutomationId is { } automationId
 		           && executeByAutomationId(aApplicationName, window, automationId));
 	}
 
-	private bool executeByPath(string aApplicationName, Window aMainWindow, string[] aPath)
+	private bool executeByPath(string aApplicationName, Window aMainWindow, string[] aPath, EPatternType aPatternForLast)
 	{
 		// An empty path counts as success and touches no control.
 		if (aPath.Length == 0)
@@ -78,8 +78,8 @@ public class MsOffice365Invoker(ILogObject aLogger) : WindowLocatorHelper, IInvo
 			return false;
 		}
 
-		// The final control is always run through the Invoke path, which falls back to a click.
-		foundElement.ExecuteElementByPattern(EPatternType.Invoke);
+		// The final control is run with the pattern the caller asked for.
+		foundElement.ExecuteElementByPattern(aPatternForLast);
 
 		return true;
 	}

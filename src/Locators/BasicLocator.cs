@@ -25,15 +25,22 @@ public partial class BasicLocator: IWindowLocator
     public virtual bool TryGetAppWindow(AutomationBase aAutomation, string aAppName, out Window? aMainWindow)
     {
     
-        var paths = GetProcessesPaths(aAppName);
-        foreach (var path in paths)
+        // Processes whose path cannot be read are skipped, as in GetProcessesPaths.
+        foreach (var process in (GetRunningProcesses(aAppName) ?? []).Where(aProcess => GetExecutablePath(aProcess) != null))
         {
-            var app = FlaUI.Core.Application.Attach(path);
-            var window = app.GetMainWindow(aAutomation, TimeSpan.FromSeconds(5));
-            if (window != null)
+            try
             {
-                aMainWindow = window;
-                return true;
+                var app = FlaUI.Core.Application.Attach(process);
+                var window = app.GetMainWindow(aAutomation, TimeSpan.FromSeconds(5));
+                if (window != null)
+                {
+                    aMainWindow = window;
+                    return true;
+                }
+            }
+            catch (InvalidOperationException)
+            {
+                // The process exited before it could be attached; try the next one.
             }
         }
         aMainWindow = null;
@@ -88,10 +95,15 @@ public partial class BasicLocator: IWindowLocator
                 {
                     result.Add(process);
                 }
+                else
+                {
+                    process.Dispose();
+                }
             }
             catch (Exception)
             {
                 // Ignore processes we can't access
+                process.Dispose();
             }
         }
 
