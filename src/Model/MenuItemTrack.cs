@@ -55,18 +55,18 @@ namespace MenuDigger.Model
             var itemInfo = new AdditionalInfo() { TruePath = Path, AutomationId = AutomationId};
             // This builds the parent path: the item's own last segment is dropped, then every "-"
             // entry. Example: ["File","-","Recent","Doc1"] becomes ["File","Recent"].
-            List<string> list = (Path.Length > 0 ? ((IEnumerable<string>)Path).Take<string>(Path.Length - 1).ToList<string>() : ((IEnumerable<string>)Path).ToList<string>()).Where(aPart => !(aPart == "-")).ToList();
+            List<string> parentPath = (Path.Length > 0 ? Path.Take(Path.Length - 1).ToList() : Path.ToList()).Where(aPart => aPart != "-").ToList();
             return new MnMenuItem()
             {
                 Name = this.Name,
-                IsSeparator = string.Compare(this.Name, "-", StringComparison.Ordinal) == 0,
+                IsSeparator = this.Name == "-",
                 IsSubMenu = this.Children.Length > 0,
                 ParentMenuItemName = aParentMenuItemName,
                 ParentMenuBarItemName = aParentMenuBarItemName,
-                ParentMenuBarIndex = new int?(aParentMenuBarIndex),
+                ParentMenuBarIndex = aParentMenuBarIndex,
                 ParentMenuApplicationName = aParentMenuApplicationName,
-                Path = list,
-                Items = ((IEnumerable<MenuItemTrack>)this.Children).Select<MenuItemTrack, MnMenuItem>((Func<MenuItemTrack, MnMenuItem>)(aChildItem => aChildItem.ToMnMenuItem(this.Name, aParentMenuBarItemName, aParentMenuBarIndex, aParentMenuApplicationName))).ToList<MnMenuItem>(),
+                Path = parentPath,
+                Items = this.Children.Select(aChildItem => aChildItem.ToMnMenuItem(this.Name, aParentMenuBarItemName, aParentMenuBarIndex, aParentMenuApplicationName)).ToList(),
                 AdditionalData = JsonSerializer.Serialize(itemInfo)
             };
         }
@@ -80,7 +80,7 @@ namespace MenuDigger.Model
                 {
                     // For first-level children, the parent item and the bar item are both this
                     // item.
-                    Items = ((IEnumerable<MenuItemTrack>)this.Children).Select<MenuItemTrack, MnMenuItem>((Func<MenuItemTrack, MnMenuItem>)(aChildItem => aChildItem.ToMnMenuItem(this.Name, this.Name, aParentMenuBarIndex, aParentMenuApplicationName))).ToList<MnMenuItem>()
+                    Items = this.Children.Select(aChildItem => aChildItem.ToMnMenuItem(this.Name, this.Name, aParentMenuBarIndex, aParentMenuApplicationName)).ToList()
                 }
             ];
             
