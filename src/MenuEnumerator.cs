@@ -69,7 +69,7 @@ namespace MenuDigger
             var enumerators = EnumeratorFactory.GetEnumerators(aMode, aApplicationName, aLogger);
             var enumeratorsList = string.Join(", ", enumerators.Select(aEnumerator => aEnumerator.Name));
             aLogger.log(ELogLevel.Info, $"Using {enumeratorsList} menu enumerator(s) for application '{aApplicationName}'.");
-            var menuItems = CollectMenu(aMainWindow, enumerators.ToArray(), out var menuItemType);
+            var menuItems = CollectMenu(aMainWindow, enumerators, out var menuItemType);
             track.Type = menuItemType;
             track.ApplicationName = aApplicationName;
             track.MenuItems = menuItems ?? Array.Empty<MenuItemTrack>();

@@ -14,7 +14,7 @@ public class WindowLocatorHelper
     {
         var lLocators = LocatorFactory.GetLocators(aApplicationName, aLogger);
 
-        var lLocatorNames = string.Join(", ", lLocators.ToList().Select(aLocator => aLocator.Name));
+        var lLocatorNames = string.Join(", ", lLocators.Select(aLocator => aLocator.Name));
         aLogger.log(ELogLevel.Info, $"Using {lLocatorNames} window locator(s) for application '{aApplicationName}'.");
         var lAutomation = new UIA3Automation();
 
@@ -29,7 +29,6 @@ public class WindowLocatorHelper
         }
 
         // Throws when no locator found a window, including when the factory returned none.
-        var result = lMainMenu ?? throw new InvalidOperationException($"Application {aApplicationName} window not found.");
-        return result;
+        return lMainMenu ?? throw new InvalidOperationException($"Application {aApplicationName} window not found.");
     }
 }

@@ -163,13 +163,11 @@ public class UiaMenuEnumerator : IMenuEnumerator
         }
 
         MenuItem[] lChildren = GetDirectChildren(aItem, aMainWindow.Properties.ProcessId.Value, aProcessedPanes);
-        {
-            track.Children = lChildren.Select(aChild =>
-                    BuildMenuItemRecursive(aChild, aMainWindow, track.Path,
-                        aDepth + 1, aVisited, aProcessedPanes))
-                .OfType<MenuItemTrack>()
-                .ToArray();
-        }
+        track.Children = lChildren.Select(aChild =>
+                BuildMenuItemRecursive(aChild, aMainWindow, track.Path,
+                    aDepth + 1, aVisited, aProcessedPanes))
+            .OfType<MenuItemTrack>()
+            .ToArray();
 
         // Collapse after the children are walked, so each submenu closes before the next sibling
         // opens.

@@ -43,7 +43,7 @@ public class Win32MenuEnumerator : IMenuEnumerator
     public MenuItemTrack[]? BuildMenu(Window aMainWindow)
     {
         // A window with no native handle has no classic menu to read.
-        IntPtr lHWnd = new((long)aMainWindow.Properties.NativeWindowHandle.Value);
+        IntPtr lHWnd = aMainWindow.Properties.NativeWindowHandle.Value;
 
         if (lHWnd == IntPtr.Zero)
         {
@@ -86,7 +86,7 @@ public class Win32MenuEnumerator : IMenuEnumerator
             if (hasSubItems)
             {
                 List<string> subMenuPath = new(lItemPath);
-                { lMenuItem.Children = BuildHMenuItems(lSubMenu, subMenuPath); }
+                lMenuItem.Children = BuildHMenuItems(lSubMenu, subMenuPath);
             }
 
             lResult.Add(lMenuItem);
