@@ -70,9 +70,9 @@ public class BaseFactory<T> where T : class
         }
     }
 
-    private static string[] GetSupportedApplicationNamesOrEmpty(Type aEnumeratorType)
+    private static string[] GetSupportedApplicationNamesOrEmpty(Type aType)
     {
-        return aEnumeratorType
+        return aType
             .GetCustomAttribute<SupportedApplicationNamesAttribute>(inherit: false)?
             .Names ?? Array.Empty<string>();
     }

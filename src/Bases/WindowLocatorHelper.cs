@@ -18,17 +18,17 @@ public class WindowLocatorHelper
         aLogger.log(ELogLevel.Info, $"Using {lLocatorNames} window locator(s) for application '{aApplicationName}'.");
         var lAutomation = new UIA3Automation();
 
-        Window? lMainMenu = null;
+        Window? lMainWindow = null;
 
         foreach (var lLocator in lLocators)
         {
             // Locators are tried in the order the factory returns them; the first one that reports
             // success wins and the rest are skipped.
-            if (lLocator.TryGetAppWindow(lAutomation, aApplicationName, out lMainMenu))
+            if (lLocator.TryGetAppWindow(lAutomation, aApplicationName, out lMainWindow))
                 break;
         }
 
         // Throws when no locator found a window, including when the factory returned none.
-        return lMainMenu ?? throw new InvalidOperationException($"Application {aApplicationName} window not found.");
+        return lMainWindow ?? throw new InvalidOperationException($"Application {aApplicationName} window not found.");
     }
 }

@@ -28,7 +28,7 @@ public class MsOffice365MenuEnumerator : IMenuEnumerator
     {
         // Focus first so the clicks below land in this window.
         aMainWindow.Focus();
-        AutomationElement? lLeftRibbon 
+        AutomationElement? lDockTop 
             = aMainWindow.FindAllDescendants
             (
                 a => a.ByName("MsoDockTop")
@@ -36,9 +36,9 @@ public class MsOffice365MenuEnumerator : IMenuEnumerator
             .FirstOrDefault();
         
         // When the docked top bar is found it is clicked before any tab is read.
-        if (lLeftRibbon != null)
+        if (lDockTop != null)
         {
-            lLeftRibbon.SafeClick();
+            lDockTop.SafeClick();
         }
 
 

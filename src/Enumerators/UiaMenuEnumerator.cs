@@ -181,7 +181,7 @@ public class UiaMenuEnumerator : IMenuEnumerator
 
     private static MenuItem[] GetDirectChildren(MenuItem aMenuItem,
         int aProcessId,
-        List<AutomationElement> lProcessedPanes)
+        List<AutomationElement> aProcessedPanes)
     {
         AutomationElement[] lDirectChildren =
             aMenuItem.FindAllChildren(aChild => aChild.ByControlType(ControlType.MenuItem));
@@ -205,7 +205,7 @@ public class UiaMenuEnumerator : IMenuEnumerator
 
             // A popup may be a separate top-level window of the process; the first pane not yet
             // claimed is taken as this item's submenu.
-            AutomationElement? lHost = findHostForSubItem(lWindow, lProcessedPanes);
+            AutomationElement? lHost = findHostForSubItem(lWindow, aProcessedPanes);
             if (lHost == null)
             {
                 continue;

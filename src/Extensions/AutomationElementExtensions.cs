@@ -268,11 +268,11 @@ public static partial class AutomationElementExtensions
 		}
 	}
 
-	public static bool IsVisible(this AutomationElement aEl)
+	public static bool IsVisible(this AutomationElement aElement)
 	{
 		try
 		{
-			if (aEl.Properties.IsOffscreen.TryGetValue(out var offscreen))
+			if (aElement.Properties.IsOffscreen.TryGetValue(out var offscreen))
 			{
 				return !offscreen;
 			}
@@ -289,13 +289,13 @@ public static partial class AutomationElementExtensions
 	{
 		if (aElement.Patterns.ExpandCollapse.IsSupported)
 		{
-			var e = aElement.Patterns.ExpandCollapse.Pattern;
-			var s = e.ExpandCollapseState.Value;
+			var pattern = aElement.Patterns.ExpandCollapse.Pattern;
+			var state = pattern.ExpandCollapseState.Value;
 			// Expanded or leaf items are clicked instead, because some items open their panel only
 			// on a click.
-			if (s == ExpandCollapseState.Collapsed || s == ExpandCollapseState.PartiallyExpanded)
+			if (state == ExpandCollapseState.Collapsed || state == ExpandCollapseState.PartiallyExpanded)
 			{
-				e.Expand();
+				pattern.Expand();
 			}
 			else
 			{

@@ -6,14 +6,14 @@ public class InvokerFactory: BaseFactory<IInvoker>
 {
     public static IInvoker[] GetInvokers(string aApplicationName, ILogObject aLogger)
     {
-        var locators = GetPerAppInstances(aApplicationName, aLogger);
+        var invokers = GetPerAppInstances(aApplicationName, aLogger);
         // Falls back to UiaInvoker when no app-specific invoker matches, so at least one invoker
         // is always tried.
-        if (locators.Length == 0)
+        if (invokers.Length == 0)
         {
             return [new UiaInvoker(aLogger)];
         }
         
-        return locators;
+        return invokers;
     }
 }

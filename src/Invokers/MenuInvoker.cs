@@ -19,7 +19,7 @@ namespace MenuDigger.Invokers
             
             var invokers = InvokerFactory.GetInvokers(aApplicationName, aLogger);
             // Provide list of invokers(used for logging information)
-            var invokerList = string.Join(", ", invokers.Select(aLocator => aLocator.Name));
+            var invokerList = string.Join(", ", invokers.Select(aInvoker => aInvoker.Name));
             aLogger.log(ELogLevel.Info, $"Using {invokerList} invoker(s) for application '{aApplicationName}'.");
             
             // Any stops at the first invoker that returns true, so later invokers run only if

@@ -130,7 +130,7 @@ public class MsOffice365Invoker(ILogObject aLogger) : WindowLocatorHelper, IInvo
 
 		// Children whose type cannot be read come back as Unknown and are skipped, as are Edit
 		// fields. Neither kind ever matches a path step.
-		var tmp = aParent
+		var children = aParent
 			.FindAllChildren()
 			.Where(aChild => aChild.GetSafeControlType() is not (ControlType.Unknown or ControlType.Edit))
 			.ToArray();
@@ -140,13 +140,13 @@ public class MsOffice365Invoker(ILogObject aLogger) : WindowLocatorHelper, IInvo
 			// A "-" step matches only children whose name is missing or blank, because GetSafeName
 			// reports those as "-". The first such child whose subtree resolves the rest of the
 			// path wins.
-			return tmp
+			return children
 				.Where(aChild => aChild.GetSafeName() == "-")
 				.Select(aChild => aDepth == aPath.Length - 1 ? aChild : GetElement(aChild, aPath, aDepth + 1))
 				.OfType<AutomationElement>().FirstOrDefault();
 		}
 
-		foreach (var child in tmp.Where(aChild => aChild.GetSafeName() == currentName))
+		foreach (var child in children.Where(aChild => aChild.GetSafeName() == currentName))
 		{
 			// The last step returns the matching child itself. Earlier steps descend, and a dead
 			// end falls through to the next child with the same name.
@@ -160,7 +160,7 @@ public class MsOffice365Invoker(ILogObject aLogger) : WindowLocatorHelper, IInvo
 
 		// If no named child leads to the rest of the path, an unnamed child can stand in for the
 		// current step and consume it. The search then continues one level deeper from that child.
-		return tmp
+		return children
 			.Where(aChild => aChild.GetSafeName() == "-")
 			.Select(aChild => aDepth == aPath.Length - 1 ? aChild : GetElement(aChild, aPath, aDepth + 1))
 			.OfType<AutomationElement>().FirstOrDefault();

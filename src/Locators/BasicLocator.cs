@@ -49,14 +49,14 @@ public partial class BasicLocator: IWindowLocator
     
     public string[] GetProcessesPaths(string aApplicationName)
     {
-        var pids = GetRunningProcesses(aApplicationName);
-        if (pids == null || pids.Length == 0)
+        var processes = GetRunningProcesses(aApplicationName);
+        if (processes == null || processes.Length == 0)
         {
             return [];
         }
 
         // Processes whose path lookup gives null are dropped by OfType.
-        return pids
+        return processes
             .Select(GetExecutablePath)
             .OfType<string>()
             .ToArray();
